@@ -4,7 +4,6 @@ using DriverServiceEx.Device;
 using DriverServiceEx.Handshake;
 using DriverServiceEx.ReadWrite;
 using DriverServiceEx.ReceiveEvent;
-using Melvirix.MicroScale.Business.BarcodeScanner;
 using Melvirix.MicroScale.Business.Common.SystemManage;
 using Melvirix.MicroScale.Business.PropertyUI;
 using System;

@@ -1,0 +1,50 @@
+using System.ComponentModel;
+using System.Threading;
+using Common;
+using Xunit;
+
+namespace Melvirix.MicroScale.Business.Tests
+{
+    public class CommonTests
+    {
+        private enum Sample
+        {
+            [Description("described")]
+            WithDescription,
+            Plain
+        }
+
+        [Fact]
+        public void ConvertsToPaddedUpperHex()
+        {
+            Assert.Equal("005B", new Function().Convert10To16(91, 4));
+        }
+
+        [Fact]
+        public void DescriptionFallsBackToTheName()
+        {
+            Assert.Equal("described", TypeHelper.GetIns().GetDescription(Sample.WithDescription));
+            Assert.Equal("Plain", TypeHelper.GetIns().GetDescription(Sample.Plain));
+        }
+
+        [Fact]
+        public void CountdownStoppedDoesNotElapseAndRestartRearms()
+        {
+            int elapsed = 0;
+            Dountdown countdown = new Dountdown(1);
+            countdown.TimeElapsedComplete += args => Interlocked.Increment(ref elapsed);
+            countdown.Start();
+            Thread.Sleep(500);
+            countdown.Stop();
+            Thread.Sleep(800);
+            Assert.Equal(0, elapsed);
+            countdown.Start();
+            Thread.Sleep(500);
+            countdown.Start();
+            Thread.Sleep(700);
+            Assert.Equal(0, elapsed);
+            Thread.Sleep(600);
+            Assert.Equal(1, elapsed);
+        }
+    }
+}
