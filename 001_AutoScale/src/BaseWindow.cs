@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using AutoScale.Forms;
 
-using AutoScale.Forms.Services;
 using AutoScale.Model;
 using DataBackupRestore;
 using AutoScaleEncryptDogMtd;
@@ -13,6 +12,7 @@ using AutoScale.BLL.Forms;
 using System.Threading;
 using System.Threading.Tasks;
 using UserAuthority.Common;
+using Common;
 
 namespace AutoScale
 {

@@ -1,5 +1,6 @@
 using AutoFlow.MicroScale.Business.PropertyUI.DProperty;
 using AutoScale.Business.Common;
+using SystemClass = AutoScale.Business.Common.SystemClass;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,18 +39,21 @@ namespace AutoScale
         {
             InitializeComponent();
             TanksRealTime = tanksRealTime;
+            DataContext = tanksRealTime;
         }
 
         public TankFlow(Melvirix.MicroScale.Business.PropertyUI.DProperty.TanksNotify tanksRealTime)
         {
             InitializeComponent();
             MTanksRealTime = tanksRealTime;
+            DataContext = tanksRealTime;
         }
 
         public TankFlow(OPC.MicroScale.Business.PropertyUI.DProperty.TanksNotify tanksRealTime)
         {
             InitializeComponent();
             OTanksRealTime = tanksRealTime;
+            DataContext = tanksRealTime;
         }
 
         /// <summary>

@@ -1,0 +1,29 @@
+CREATE TABLE IF NOT EXISTS Bucket (
+    BucketNo INTEGER PRIMARY KEY,
+    MaterialCode TEXT
+);
+CREATE TABLE IF NOT EXISTS MaterialBarcode (
+    Barcode TEXT PRIMARY KEY,
+    MaterialCode TEXT NOT NULL,
+    ExpiryDate TEXT
+);
+CREATE TABLE IF NOT EXISTS BarcodeToBucket (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Barcode TEXT NOT NULL,
+    BucketNo INTEGER,
+    op1 TEXT,
+    FeedTime TEXT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS AlarmLog (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    AlarmCode TEXT,
+    AlarmMsg TEXT,
+    AlarmNote TEXT,
+    AlarmGroup TEXT,
+    AlarmTime TEXT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS WorkOrderAutoFlow (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    WorkOrderNo TEXT,
+    CreateTime TEXT NOT NULL
+);
