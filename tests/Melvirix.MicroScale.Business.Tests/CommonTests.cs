@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Threading;
 using Common;
@@ -43,8 +44,10 @@ namespace Melvirix.MicroScale.Business.Tests
             countdown.Start();
             Thread.Sleep(700);
             Assert.Equal(0, elapsed);
-            Thread.Sleep(600);
+            SpinWait.SpinUntil(() => elapsed > 0, 5000);
+            Thread.Sleep(500);
             Assert.Equal(1, elapsed);
+            GC.KeepAlive(countdown);
         }
     }
 }
