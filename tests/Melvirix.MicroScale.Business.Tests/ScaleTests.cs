@@ -64,9 +64,13 @@ namespace Melvirix.MicroScale.Business.Tests
             TankNotify tank = new TankNotify(5) { InchOn = 1m, InchOff = 1m };
             scale.MManualMeasuringWrite(new Dictionary<int, int> { { 4, 1 }, { 1, 1 } }, tank);
             WaitFor(() => channel.GetValue("M2001") != null);
-            Thread.Sleep(100);
-            scale.MManualMeasuringWrite(new Dictionary<int, int> { { 1, 0 }, { 12, 1 } }, tank);
-            WaitFor(() => channel.GetValue("M2012") != null);
+            // a call made while the first write is still pending is dropped, so it is made again
+            WaitFor(() =>
+            {
+                scale.MManualMeasuringWrite(new Dictionary<int, int> { { 1, 0 }, { 12, 1 } }, tank);
+                Thread.Sleep(50);
+                return channel.GetValue("M2012") != null;
+            });
 
             Assert.Equal(1, channel.GetValue("M2004"));
             Assert.Equal(0, channel.GetValue("M2001"));
