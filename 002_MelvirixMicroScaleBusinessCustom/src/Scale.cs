@@ -38,6 +38,10 @@ namespace Melvirix.MicroScale.Business.CustomScale
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, TypeHelper.GetIns().GetDescription<SystemEnum.LogTypeEnum>(SystemEnum.LogTypeEnum.ManualMeasuring));
                     return ;
                 }
+                // The busy flag is cleared here, before the task runs, so that a second call made
+                // at once is dropped. Only the write callback or an exception sets it back, so
+                // calls made in between are logged and dropped, not queued.
+                isManualMeasuringFlow = false;
                 // The build and write run on a thread-pool task, so this method returns before the
                 // PLC write has even been sent.
                 Task task = new Task(() =>
@@ -131,10 +135,6 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         arrLog = new ArrayList();
                         arrLog.Add(string.Format("PC 开始写入手动Flow信号{0}", ""));
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, TypeHelper.GetIns().GetDescription<SystemEnum.LogTypeEnum>(SystemEnum.LogTypeEnum.ManualMeasuring));
-                        // The busy flag is cleared just before the write. Only the write callback
-                        // or an exception sets it back, so calls made in between are logged and
-                        // dropped, not queued.
-                        isManualMeasuringFlow = false;
                       this.ISubGroupManualMeasuringFlow.AsyncWrite(itemGroup, this.ISubGroupManualMeasuringFlow.DeviceGroup.TransactionID);
                          arrLog = new ArrayList();
                         arrLog.Add(string.Format("PC 写入手动Flow信号{0}结束", ""));
@@ -607,6 +607,9 @@ namespace Melvirix.MicroScale.Business.CustomScale
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, TypeHelper.GetIns().GetDescription<SystemEnum.LogTypeEnum>(SystemEnum.LogTypeEnum.ManualMeasuring));
                     return;
                 }
+                // Set before the task runs, so that a second call made at once is dropped. The
+                // flag stays false until the write callback or an exception sets it true again.
+                isManualCalibration = false;
                 Task task = new Task(() =>
                 {
                     try
@@ -614,9 +617,6 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         arrLog = new ArrayList();
                         arrLog.Add("PC 开始写入自动校秤参数开始");
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, TypeHelper.GetIns().GetDescription<SystemEnum.LogTypeEnum>(SystemEnum.LogTypeEnum.ManualMeasuring));
-                        // The flag stays false until the write callback or an exception sets it
-                        // true again.
-                        isManualCalibration = false;
                         // Each dictionary key must equal the ClientHandle of a SET item. A key
                         // without a match leaves its slot null.
                         Item[] itemSet = new Item[dicValue.Count];
@@ -628,10 +628,10 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 {
                                     itemSet[i] = new Item();
                                     itemSet[i].ClientHandle = item.ClientHandle;
-                                    // The double value is scaled by 10 to the power of the item's
-                                    // decimal digits and floored before the integer is written.
-                                    // For example, 1.25 with 2 digits gives 125.
-                                    itemSet[i].Value = int.Parse(Math.Floor(dicValue.Values.ElementAt(i) * Math.Pow(10, item.DecimalDigit)).ToString());
+                                    // The value is scaled by 10 to the power of the item's decimal
+                                    // digits as a decimal, so 0.29 gives 29 and not 28, and floored
+                                    // before the integer is written. 1.259 with 2 digits gives 125.
+                                    itemSet[i].Value = int.Parse(Math.Floor((decimal)dicValue.Values.ElementAt(i) * (decimal)Math.Pow(10, item.DecimalDigit)).ToString());
                                     break;
                                 }
                             }
@@ -690,7 +690,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
             }
             catch (Exception ex)
             {
-                isBarcodeCodeScanning = true;
+                isManualCalibration = true;
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR);
             }
         }

@@ -31,7 +31,6 @@ namespace Melvirix.MicroScale.Business.CustomScale
         bool isManualMeasuringFlow = true;
         bool isCheckScaleNo = true;
         bool isManualCalibration = true;
-        bool isBarcodeCodeScanning = true;
 
         SubServer ISubServer;
         DeviceChannel IDeviceChannel;

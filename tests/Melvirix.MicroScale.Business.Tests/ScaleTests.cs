@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DriverServiceEx;
 using DriverServiceEx.Device;
 using Melvirix.MicroScale.Business.CustomScale;
@@ -40,6 +41,12 @@ namespace Melvirix.MicroScale.Business.Tests
             }
         }
 
+        // the calls' own tasks start on this scheduler, so none of them runs before every call is made
+        private static void CallAtOnce(Action calls)
+        {
+            Task.Factory.StartNew(calls, CancellationToken.None, TaskCreationOptions.None, new ConcurrentExclusiveSchedulerPair().ExclusiveScheduler).Wait();
+        }
+
         private void WaitEvent(string name)
         {
             WaitFor(() => events.Contains(name));
@@ -49,9 +56,16 @@ namespace Melvirix.MicroScale.Business.Tests
         public void ManualMeasuringWriteAddsTheBucketsInchingLimits()
         {
             TankNotify tank = new TankNotify(3) { InchOn = 12.345m, InchOff = -1.5m };
-            scale.MManualMeasuringWrite(new Dictionary<int, int> { { 1, 1 }, { 4, 0 } }, tank);
+            // the second call is made while the first write is pending: dropped
+            CallAtOnce(() =>
+            {
+                scale.MManualMeasuringWrite(new Dictionary<int, int> { { 1, 1 }, { 4, 0 } }, tank);
+                scale.MManualMeasuringWrite(new Dictionary<int, int> { { 12, 1 } }, tank);
+            });
 
             WaitFor(() => channel.GetValue("D2703") != null);
+            Thread.Sleep(300);
+            Assert.Null(channel.GetValue("M2012"));
             Assert.Equal(1, channel.GetValue("M2001"));
             Assert.Equal(0, channel.GetValue("M2004"));
             Assert.Equal(1234, channel.GetValue("D2603"));
@@ -108,10 +122,22 @@ namespace Melvirix.MicroScale.Business.Tests
         [Fact]
         public void CalibrationWriteScalesAndFloorsTheValues()
         {
-            scale.MManualCalibrationWrite(new Dictionary<int, double> { { 0, 1.259 }, { 1, -0.011 } });
+            // the second call is made while the first write is pending: dropped
+            CallAtOnce(() =>
+            {
+                scale.MManualCalibrationWrite(new Dictionary<int, double> { { 0, 1.259 }, { 1, -0.011 } });
+                scale.MManualCalibrationWrite(new Dictionary<int, double> { { 0, 5 } });
+            });
             WaitEvent("Run 0 0");
+            Thread.Sleep(300);
+            Assert.Single(events, e => e == "Run 0 0");
             Assert.Equal(125, channel.GetValue("D3100"));
             Assert.Equal(-2, channel.GetValue("D3101"));
+
+            // 0.29 * 100 is 28.999999999999996 as a double
+            scale.MManualCalibrationWrite(new Dictionary<int, double> { { 0, 0.29 } });
+            WaitFor(() => events.Count(e => e == "Run 0 0") == 2);
+            Assert.Equal(29, channel.GetValue("D3100"));
         }
 
         [Fact]
