@@ -18,14 +18,15 @@ namespace AutoScale
 {
     /// <summary>
     /// Base for windows hosting the permission-driven menu. Subclasses react through the virtual
-    /// hooks. Each construction runs the dongle check and starts another hourly cleanup loop.
+    /// hooks. Each construction runs the dongle check; the first also starts the hourly cleanup loop.
     /// </summary>
     public class BaseWindow : Window
     {
         /// <summary>
-        /// Used from the cleanup loop on a pool thread, not from the UI thread.
+        /// Used from the cleanup loop on its own thread, not from the UI thread.
         /// </summary>
         B_Flow BFlow = new B_Flow();
+        static bool isTaskDeleteStarted = false;
 
         public BaseWindow()
         {
@@ -431,11 +432,13 @@ namespace AutoScale
         }
 
         /// <summary>
-        /// Deletes old auto-flow records on a pool task. The loop has no exit, so every call adds
-        /// one more loop that runs until the process ends.
+        /// Deletes old auto-flow records on a long-running task. The loop has no exit and runs until
+        /// the process ends, so only the first call starts it.
         /// </summary>
         public void TaskDeleteWorkOrderAutoFlowModels()
         {
+            if (isTaskDeleteStarted) return;
+            isTaskDeleteStarted = true;
             Task task = new Task(() =>
             {
                 while (true)
@@ -451,11 +454,11 @@ namespace AutoScale
                         // would end the task without notice.
                         Log.GetIns().WriteErrorLog(ex, Log.LogType.教师秤流程超时重置记录);
                     }
-                    // 3,600,000 ms = 60 × 60 × 1000, one hour. This blocks the pool thread for the
-                    // whole wait.
+                    // 3,600,000 ms = 60 × 60 × 1000, one hour. This blocks the task's own thread for
+                    // the whole wait.
                     Thread.Sleep(3600000);
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
             task.Start();
         }
     }

@@ -67,15 +67,15 @@ namespace AutoScale
             {
                 case (int)Common.Mtd.CommunicationType.COM:
                     TankNotify Tank = (TankNotify)OnS_GetTankRealTime(TankNo);
-                    decimal Countspeed = Tank.Speed2;
+                    decimal? Countspeed = Tank?.Speed2;
                     break;
                 case 2:
                     Melvirix.MicroScale.Business.PropertyUI.DProperty.TankNotify MTank = (Melvirix.MicroScale.Business.PropertyUI.DProperty.TankNotify)OnS_GetTankRealTime(TankNo);
-                    decimal MCountspeed = MTank.Speed2;
+                    decimal? MCountspeed = MTank?.Speed2;
                     break;
                 case (int)Common.Mtd.CommunicationType.TCP:
                     OPC.MicroScale.Business.PropertyUI.DProperty.TankNotify oTank = (OPC.MicroScale.Business.PropertyUI.DProperty.TankNotify)OnS_GetTankRealTime(TankNo);
-                    decimal OCountspeed = oTank.Speed2;
+                    decimal? OCountspeed = oTank?.Speed2;
                     break;
             }
 

@@ -31,6 +31,11 @@ namespace DeviceService
             }
         }
 
+        public void Close()
+        {
+            port.Close();
+        }
+
         private void Port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             buffer += port.ReadExisting();

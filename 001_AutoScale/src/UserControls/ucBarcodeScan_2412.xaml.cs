@@ -45,10 +45,11 @@ namespace AutoScale.UserControls
         /// <summary>
         /// Both are written by the poll reply handler and read by QueryBarcode when a scan arrives.
         /// They show the controller state from the last completed poll, which can be about a second
-        /// old.
+        /// old. Both are set and read together under lockOpenedBucket.
         /// </summary>
         private int OpenedBucketNo = 0;
         private int OpenedBucketQty = 0;
+        private readonly object lockOpenedBucket = new object();
         private bool ReadBucketState = false;
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -153,10 +154,12 @@ namespace AutoScale.UserControls
             try
             {
                 List<string> list = new List<string>();
-                // The count is rebuilt from zero on each reply. OpenedBucketNo keeps the last open
-                // bucket met in the reply's order, so it names the open bucket only when the count
-                // ends at 1. For example, M1113 = "1" alone gives Qty 1 and No 3.
-                OpenedBucketQty = 0;
+                // The count is rebuilt from zero on each reply, in locals of the same names that
+                // are published together at the end, so a scan never sees a half-built count.
+                // OpenedBucketNo keeps the last open bucket met in the reply's order, so it names
+                // the open bucket only when the count ends at 1. For example, M1113 = "1" alone
+                // gives Qty 1 and No 3.
+                int OpenedBucketQty = 0, OpenedBucketNo = 0;
                 foreach (KeyValuePair<string, string> item in pointValue)
                 {
                     // M1111–M1130 map to buckets 1–20 and M1146–M1149 to buckets 21–24; other keys
@@ -458,6 +461,11 @@ namespace AutoScale.UserControls
                 // With no bucket open the number is cleared. With several open it keeps the last
                 // one, which QueryBarcode ignores because it checks the count first.
                 if (OpenedBucketQty == 0) OpenedBucketNo = 0;
+                lock (lockOpenedBucket)
+                {
+                    this.OpenedBucketQty = OpenedBucketQty;
+                    this.OpenedBucketNo = OpenedBucketNo;
+                }
             }
             catch (System.Exception err)
             {
@@ -516,6 +524,12 @@ namespace AutoScale.UserControls
             {
                 BLL.B_MainForm _bll = new BLL.B_MainForm();
                 int bucketNo = _bll.IsValidBarcode(data);
+                int openedQty, openedNo;
+                lock (lockOpenedBucket)
+                {
+                    openedQty = OpenedBucketQty;
+                    openedNo = OpenedBucketNo;
+                }
                 switch (bucketNo)
                 {
                     case 91:
@@ -548,14 +562,14 @@ namespace AutoScale.UserControls
                     default:
                         // The open count is checked before the bucket number. With several buckets
                         // open the barcode is not compared and no barcode record is added.
-                        if (OpenedBucketQty > 1)//多个料斗打开了
+                        if (openedQty > 1)//多个料斗打开了
                         {
                             WriteScanData(96);
                             Application.Current.Dispatcher.Invoke(new Action(delegate { new WMsgBox("ALARM", "96:" + Application.Current.FindResource("A0016").ToString(), true).ShowDialog(); }));
                         }
-                        else if (OpenedBucketQty == 1)//真空上料机有1个料斗打开了
+                        else if (openedQty == 1)//真空上料机有1个料斗打开了
                         {
-                            if (bucketNo != OpenedBucketNo)//打开的料斗与所扫条码对应的料斗不一致
+                            if (bucketNo != openedNo)//打开的料斗与所扫条码对应的料斗不一致
                             {
                                 WriteScanData(95);
                                 Application.Current.Dispatcher.Invoke(new Action(delegate { new WMsgBox("ALARM", "95: " + Application.Current.FindResource("A0015").ToString(), true).ShowDialog(); }));
@@ -685,8 +699,14 @@ namespace AutoScale.UserControls
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Stops the bucket poll loop at its next check.
+            // Stops the bucket poll loop at its next check, and releases the scanner port so that
+            // UserControl_Loaded can open it again.
             ReadBucketState = false;
+            if (nrs != null)
+            {
+                nrs.DataReceived -= nrs_DataReceived;
+                nrs.Close();
+            }
         }
     }
 }
