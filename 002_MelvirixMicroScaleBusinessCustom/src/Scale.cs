@@ -222,8 +222,8 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             IPLCRepuestHandshakeEmptyBucketCheckScale.StartOFFComplete += IPLCRepuestHandshakeEmptyBucketCheckScale_StartOFFComplete;
                             // The 2 here must match the "2s" written to the log when the countdown
                             // starts.
-                            DountdownEmptyBucketCheckScale = new Dountdown(2);
-                            DountdownEmptyBucketCheckScale.TimeElapsedComplete += DountdownEmptyBucketCheckScale_TimeElapsedComplete; ;
+                            CountdownEmptyBucketCheckScale = new Countdown(2);
+                            CountdownEmptyBucketCheckScale.TimeElapsedComplete += CountdownEmptyBucketCheckScale_TimeElapsedComplete; ;
 
                             ///----------工位号-----------
                             //工位号
@@ -232,8 +232,8 @@ namespace Melvirix.MicroScale.Business.CustomScale
 
                             // This is the timeout for one station-number read. When it elapses,
                             // the read is retried, not abandoned.
-                            DountdownEmptyBucketCheckScaleNo = new Dountdown(90);
-                            DountdownEmptyBucketCheckScaleNo.TimeElapsedComplete += DountdownEmptyBucketCheckScaleNo_TimeElapsedComplete; ;
+                            CountdownEmptyBucketCheckScaleNo = new Countdown(90);
+                            CountdownEmptyBucketCheckScaleNo.TimeElapsedComplete += CountdownEmptyBucketCheckScaleNo_TimeElapsedComplete; ;
                         }
                         catch (Exception ex)
                         {
@@ -302,11 +302,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
                 //倒计时
                 arrLog.Add(string.Format("空桶校准点位 倒计时 {0}s", 2));
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, this.LogTypeName);
-                if (DountdownEmptyBucketCheckScale != null)
+                if (CountdownEmptyBucketCheckScale != null)
                 {
                     // The ON-complete event is delayed until the countdown elapses rather than
                     // raised at once.
-                    DountdownEmptyBucketCheckScale.Start();
+                    CountdownEmptyBucketCheckScale.Start();
                 }
             }
             catch (Exception ex)
@@ -318,7 +318,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
         /// 空桶校准 交握倒计时
         /// </summary>
         /// <param name="ActionEventArgs"></param>
-        private void DountdownEmptyBucketCheckScale_TimeElapsedComplete(object[] ActionEventArgs)
+        private void CountdownEmptyBucketCheckScale_TimeElapsedComplete(object[] ActionEventArgs)
         {
             try
             {
@@ -451,7 +451,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         isCheckScaleNo = false;
                         // The timeout is started before the read is issued. A read that never
                         // calls back still ends in the timeout handler and a retry.
-                        DountdownEmptyBucketCheckScaleNo.Start();
+                        CountdownEmptyBucketCheckScaleNo.Start();
                         this.ISubGroupEmptyBucketScaleNo.AsyncRead(null, this.ISubGroupEmptyBucketScaleNo.DeviceGroup.TransactionID);
 
                         arrLog = new ArrayList();
@@ -481,7 +481,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
             {
                 // The timeout is stopped first, so a read that completes does not also trigger a
                 // timeout retry.
-                DountdownEmptyBucketCheckScaleNo.Stop();
+                CountdownEmptyBucketCheckScaleNo.Stop();
                 isCheckScaleNo = true;
                 if ((ItemValues != null) && (ItemValues.Where(v => v.ResultID == false).Count() == 0))
                 {
@@ -518,7 +518,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
         /// 获取校准工位号指令倒计时
         /// </summary>
         /// <param name="ActionEventArgs"></param>
-        private void DountdownEmptyBucketCheckScaleNo_TimeElapsedComplete(object[] ActionEventArgs)
+        private void CountdownEmptyBucketCheckScaleNo_TimeElapsedComplete(object[] ActionEventArgs)
         {
             try
             {
@@ -564,11 +564,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             IPLCRepuestHandshakeAutoCheckScale.RequestOFFComplete += IPLCRepuestHandshakeAutoCheckScale_RequestOFFComplete;
                             IPLCRepuestHandshakeAutoCheckScale.ReceiveOFFComplete += IPLCRepuestHandshakeAutoCheckScale_ReceiveOFFComplete;
                             IPLCRepuestHandshakeAutoCheckScale.StartOFFComplete += IPLCRepuestHandshakeAutoCheckScale_StartOFFComplete;
-                            DountdownAutoCheckScale = new Dountdown(2);
-                            DountdownAutoCheckScale.TimeElapsedComplete += DountdownAutoCheckScale_TimeElapsedComplete;
+                            CountdownAutoCheckScale = new Countdown(2);
+                            CountdownAutoCheckScale.TimeElapsedComplete += CountdownAutoCheckScale_TimeElapsedComplete;
 
-                            DountdownAutoCheckScaleNo = new Dountdown(90);
-                            DountdownAutoCheckScaleNo.TimeElapsedComplete += DountdownAutoCheckScaleNo_TimeElapsedComplete;
+                            CountdownAutoCheckScaleNo = new Countdown(90);
+                            CountdownAutoCheckScaleNo.TimeElapsedComplete += CountdownAutoCheckScaleNo_TimeElapsedComplete;
                         }
                         catch (Exception ex)
                         {
@@ -741,11 +741,11 @@ namespace Melvirix.MicroScale.Business.CustomScale
                 //倒计时
                 arrLog.Add(string.Format("自动校秤点位 倒计时 {0}s", 2));
                 Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, this.LogTypeName);
-                if (DountdownAutoCheckScale != null)
+                if (CountdownAutoCheckScale != null)
                 {
                     // The countdown delays the ON-complete event by 2, matching the "2s" in the
                     // log line above.
-                    DountdownAutoCheckScale.Start();
+                    CountdownAutoCheckScale.Start();
                 }
             }
             catch (Exception ex)
@@ -758,7 +758,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
         /// 自动校秤 交握倒计时
         /// </summary>
         /// <param name="ActionEventArgs"></param>
-        private void DountdownAutoCheckScale_TimeElapsedComplete(object[] ActionEventArgs)
+        private void CountdownAutoCheckScale_TimeElapsedComplete(object[] ActionEventArgs)
         {
             try
             {

@@ -39,10 +39,10 @@ namespace Melvirix.MicroScale.Business.CustomScale
         SubGroup ISubGroupAutoCheckScale;
         PLCRepuestHandshake IPLCRepuestHandshakeEmptyBucketCheckScale;
         PLCRepuestHandshake IPLCRepuestHandshakeAutoCheckScale;
-        Dountdown DountdownEmptyBucketCheckScale;
-        Dountdown DountdownEmptyBucketCheckScaleNo;
-        Dountdown DountdownAutoCheckScale;
-        Dountdown DountdownAutoCheckScaleNo;
+        Countdown CountdownEmptyBucketCheckScale;
+        Countdown CountdownEmptyBucketCheckScaleNo;
+        Countdown CountdownAutoCheckScale;
+        Countdown CountdownAutoCheckScaleNo;
 
         public Scale(SubServer subServer, DeviceChannel deviceChannel)
         {
@@ -146,7 +146,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                         arrLog.Add("开始获取自动校秤工位号");
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.CURRENCY, this.LogTypeName);
                         isCheckScaleNo = false;
-                        DountdownAutoCheckScaleNo.Start();
+                        CountdownAutoCheckScaleNo.Start();
                         this.ISubGroupAutoCheckScale.AsyncRead(ISubGroupAutoCheckScale.DeviceGroup.ListItems.Where(w => w.Type != "SET").ToArray(), this.ISubGroupAutoCheckScale.DeviceGroup.TransactionID);
                     }
                     catch (Exception e)
@@ -171,7 +171,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
         {
             try
             {
-                DountdownAutoCheckScaleNo.Stop();
+                CountdownAutoCheckScaleNo.Stop();
                 isCheckScaleNo = true;
                 if ((ItemValues != null) && (ItemValues.Where(v => v.ResultID == false).Count() == 0))
                 {
@@ -201,7 +201,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
         /// <summary>
         /// 获取自动校秤工位号指令倒计时
         /// </summary>
-        private void DountdownAutoCheckScaleNo_TimeElapsedComplete(object[] ActionEventArgs)
+        private void CountdownAutoCheckScaleNo_TimeElapsedComplete(object[] ActionEventArgs)
         {
             try
             {

@@ -32,7 +32,7 @@ namespace Melvirix.MicroScale.Business.Tests
         public void CountdownStoppedDoesNotElapseAndRestartRearms()
         {
             int elapsed = 0;
-            Dountdown countdown = new Dountdown(1);
+            Countdown countdown = new Countdown(1);
             countdown.TimeElapsedComplete += args => Interlocked.Increment(ref elapsed);
             countdown.Start();
             Thread.Sleep(500);

@@ -5,15 +5,15 @@ namespace Common
     /// <summary>
     /// 倒计时:Start 后经过指定秒数且未 Stop 时触发一次 TimeElapsedComplete
     /// </summary>
-    public class Dountdown
+    public class Countdown
     {
-        public delegate void DountdownEventHandler(object[] ActionEventArgs);
-        public event DountdownEventHandler TimeElapsedComplete;
+        public delegate void CountdownEventHandler(object[] ActionEventArgs);
+        public event CountdownEventHandler TimeElapsedComplete;
 
         private readonly int seconds;
         private readonly Timer timer;
 
-        public Dountdown(int seconds)
+        public Countdown(int seconds)
         {
             this.seconds = seconds;
             timer = new Timer(state =>
