@@ -80,22 +80,22 @@ namespace Melvirix.MicroScale.Business.CustomScale
                                 // Item handles for inching are built from the bucket number: 600
                                 // plus the bucket number for inch-on, 700 plus it for inch-off.
                                 // Bucket 3 uses handles 603 and 703.
-                                Item manulTankOn = ISubGroupManualMeasuringFlow.DeviceGroup.ListItems.Where(v => v.ClientHandle == 600 + tank.BucketNo).FirstOrDefault();
+                                Item manualTankOn = ISubGroupManualMeasuringFlow.DeviceGroup.ListItems.Where(v => v.ClientHandle == 600 + tank.BucketNo).FirstOrDefault();
                                 itemGroup[dicValue.Count] = new Item();
-                                itemGroup[dicValue.Count].ClientHandle = manulTankOn.ClientHandle;
+                                itemGroup[dicValue.Count].ClientHandle = manualTankOn.ClientHandle;
                                 // The decimal limit is scaled to a whole number by the item's
                                 // decimal digits and floored. For example, InchOn 12.345 with 2
                                 // digits gives 1234.5, which floors to 1234. A negative value
                                 // floors downward, so -1.5 with 0 digits gives -2.
-                                itemGroup[dicValue.Count].Value = int.Parse(Math.Floor(tank.InchOn * (decimal)Math.Pow(10, manulTankOn.DecimalDigit)).ToString());
+                                itemGroup[dicValue.Count].Value = int.Parse(Math.Floor(tank.InchOn * (decimal)Math.Pow(10, manualTankOn.DecimalDigit)).ToString());
 
-                                Item manulTankOff = ISubGroupManualMeasuringFlow.DeviceGroup.ListItems.Where(v => v.ClientHandle == 700 + tank.BucketNo).FirstOrDefault();
+                                Item manualTankOff = ISubGroupManualMeasuringFlow.DeviceGroup.ListItems.Where(v => v.ClientHandle == 700 + tank.BucketNo).FirstOrDefault();
                                 itemGroup[dicValue.Count + 1] = new Item();
-                                itemGroup[dicValue.Count + 1].ClientHandle = manulTankOff.ClientHandle;
+                                itemGroup[dicValue.Count + 1].ClientHandle = manualTankOff.ClientHandle;
                                 // The inch-off limit is scaled the same way as inch-on, using the
                                 // decimal digits of its own item. The two items may therefore use
                                 // different digit counts.
-                                itemGroup[dicValue.Count + 1].Value = int.Parse(Math.Floor(tank.InchOff * (decimal)Math.Pow(10, manulTankOff.DecimalDigit)).ToString());
+                                itemGroup[dicValue.Count + 1].Value = int.Parse(Math.Floor(tank.InchOff * (decimal)Math.Pow(10, manualTankOff.DecimalDigit)).ToString());
                             }
                             else
                             {
@@ -223,7 +223,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             // The 2 here must match the "2s" written to the log when the countdown
                             // starts.
                             CountdownEmptyBucketCheckScale = new Countdown(2);
-                            CountdownEmptyBucketCheckScale.TimeElapsedComplete += CountdownEmptyBucketCheckScale_TimeElapsedComplete; ;
+                            CountdownEmptyBucketCheckScale.TimeElapsedComplete += CountdownEmptyBucketCheckScale_TimeElapsedComplete;
 
                             ///----------工位号-----------
                             //工位号
@@ -233,7 +233,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
                             // This is the timeout for one station-number read. When it elapses,
                             // the read is retried, not abandoned.
                             CountdownEmptyBucketCheckScaleNo = new Countdown(90);
-                            CountdownEmptyBucketCheckScaleNo.TimeElapsedComplete += CountdownEmptyBucketCheckScaleNo_TimeElapsedComplete; ;
+                            CountdownEmptyBucketCheckScaleNo.TimeElapsedComplete += CountdownEmptyBucketCheckScaleNo_TimeElapsedComplete;
                         }
                         catch (Exception ex)
                         {
@@ -337,7 +337,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
             }
             catch (Exception ex)
             {
-                Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR); ;
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR);
             }
         }
         /// <summary>
@@ -777,7 +777,7 @@ namespace Melvirix.MicroScale.Business.CustomScale
             }
             catch (Exception ex)
             {
-                Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR); ;
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.ERROR);
             }
         }
 
