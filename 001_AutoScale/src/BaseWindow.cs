@@ -153,8 +153,8 @@ namespace AutoScale
                         frm_MWI.ShowDialog();
                         break;
                     case "M071":
-                        frm_Rpt_ProductionStatistics prolachartious = new frm_Rpt_ProductionStatistics();
-                        prolachartious.ShowDialog();
+                        frm_Rpt_ProductionStatistics frmProductionStatistics = new frm_Rpt_ProductionStatistics();
+                        frmProductionStatistics.ShowDialog();
                         break;
                     case "M072":
                         frm_Rpt_OperationLog operationLog = new frm_Rpt_OperationLog();
@@ -279,8 +279,8 @@ namespace AutoScale
                         break;
                     //MFG接口日志
                     case "M044":
-                        frm_MFG_InterfaceLog ferm_ML = new frm_MFG_InterfaceLog();
-                        ferm_ML.ShowDialog();
+                        frm_MFG_InterfaceLog frm_ML = new frm_MFG_InterfaceLog();
+                        frm_ML.ShowDialog();
                         break;
                     //数据备份还原
                     case "M045":
@@ -336,7 +336,7 @@ namespace AutoScale
                         frm_MachineVATParameters frmmachine = new frm_MachineVATParameters();
                         // The handler is a virtual no-op here; subclasses override it to act on
                         // the saved parameters.
-                        frmmachine.SaveParams += new frm_MachineVATParameters.SaveParamsEventArgs(ffrm_MachineVATParameters_SaveParams);
+                        frmmachine.SaveParams += new frm_MachineVATParameters.SaveParamsEventArgs(frm_MachineVATParameters_SaveParams);
                         frmmachine.ShowDialog();
                         break;
                     case "M063":
@@ -385,7 +385,7 @@ namespace AutoScale
             }
         }
 
-        protected virtual void ffrm_MachineVATParameters_SaveParams(MachineVATParametersModel MachineVATParameter)
+        protected virtual void frm_MachineVATParameters_SaveParams(MachineVATParametersModel MachineVATParameter)
         {
 
         }
