@@ -26,7 +26,7 @@ namespace AutoScale.UserControls
             this.InitializeComponent();
         }
 
-        private Group gg;
+        private Group grpBucketsAndBarcode;
         private Group grpIsBucketOpen;
         private DeviceService.FatekProtocol fpBarcodeRead;
         private DeviceService.FatekProtocol fpBarcodeWrite1;
@@ -56,7 +56,7 @@ namespace AutoScale.UserControls
             // Set before scan() starts the poll loop, which runs only while this stays true.
             // UserControl_Unloaded clears it.
             ReadBucketState = true;
-            gg = ds.listGroups.Where(d => d.Name == "BucketsAndBarcode").FirstOrDefault();
+            grpBucketsAndBarcode = ds.listGroups.Where(d => d.Name == "BucketsAndBarcode").FirstOrDefault();
             grpIsBucketOpen = ds.listGroups.Where(d => d.Name == "BucketsAndBarcodeIsBucketOpen").FirstOrDefault();
             // These are three separate protocol objects. Bucket reads report to
             // fpBarcodeRead_ReadMixedDataComplete, and scan results report to
@@ -621,8 +621,8 @@ namespace AutoScale.UserControls
             {
                 // A missing title gives a null device, which throws here. Nothing is written and
                 // only the error log records it.
-                Device barcodeScanComplete_B = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
-                Device bucketOpenNo_I = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
+                Device barcodeScanComplete_B = grpBucketsAndBarcode.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
+                Device bucketOpenNo_I = grpBucketsAndBarcode.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
 
                 // Both points go in one mixed write: the completion flag set to 1, and the result
                 // code in BucketOpenNo formatted with width 4. The code is 91–96 or the bucket
@@ -678,8 +678,8 @@ namespace AutoScale.UserControls
                     {
                         // If either title is missing from the group, the null device throws here
                         // and the clear is skipped, with only an error log entry.
-                        Device barcodeScanComplete_B = gg.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
-                        Device bucketOpenNo_I = gg.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
+                        Device barcodeScanComplete_B = grpBucketsAndBarcode.listDevices.Where(p => p.Title == "BarcodeScanComplete").FirstOrDefault();
+                        Device bucketOpenNo_I = grpBucketsAndBarcode.listDevices.Where(p => p.Title == "BucketOpenNo").FirstOrDefault();
 
                         // The clear goes through fpBarcodeWrite2, which has no completion handler,
                         // so it cannot start another 8 s wait here.
