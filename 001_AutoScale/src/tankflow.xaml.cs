@@ -133,7 +133,7 @@ namespace AutoScale
             {
                 // One entry per bucket across all scales. For example, 4 scales of 6 buckets give
                 // keys 1 to 24, labelled "NO.01" to "NO.24".
-                for (int i = 1; i <= SystemClass.SysteSetting.ScaleNum * SystemClass.SysteSetting.EachScaleBucketNum; i++)
+                for (int i = 1; i <= SystemClass.SystemSetting.ScaleNum * SystemClass.SystemSetting.EachScaleBucketNum; i++)
                 {
                     dicBucket.Add(i, string.Format("NO.{0:00}", i));
                 }

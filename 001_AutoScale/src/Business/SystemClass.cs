@@ -55,7 +55,7 @@ namespace AutoScale.Business.Common.SystemClass
         }
     }
 
-    public static class SysteSetting
+    public static class SystemSetting
     {
         public static string ScanBarcodeCOM = ConfigurationManager.AppSettings["ScanBarcodeCOM"];
         public static int ScaleNum = int.Parse(ConfigurationManager.AppSettings["ScaleNum"]);

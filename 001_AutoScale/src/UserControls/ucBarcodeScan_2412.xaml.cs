@@ -77,7 +77,7 @@ namespace AutoScale.UserControls
                 // The setting is five comma-separated fields, for example "COM3,9600,0,8,1". That
                 // gives COM3, 9600, Parity.None, 8 and StopBits.One. Fields 2 to 5 must be
                 // integers; a bad one throws, and only the error log records it.
-                String[] setting = AutoScale.Business.Common.SystemClass.SysteSetting.ScanBarcodeCOM.Split(',');
+                String[] setting = AutoScale.Business.Common.SystemClass.SystemSetting.ScanBarcodeCOM.Split(',');
                 // With fewer than five fields neither the scanner port nor the bucket poll is
                 // started.
                 if (setting.Count() < 5) return;
