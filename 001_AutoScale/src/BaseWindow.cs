@@ -359,8 +359,8 @@ namespace AutoScale
                             if (!isExplorerProcess) new Common.Mtd().CmdExecute(Common.Mtd.OpenExplorer);
                             else
                             {
-                                AutoScale.Forms.Classes.Class1.KeyboardSend.KeyDown(System.Windows.Forms.Keys.LWin);
-                                AutoScale.Forms.Classes.Class1.KeyboardSend.KeyUp(System.Windows.Forms.Keys.LWin);
+                                AutoScale.Forms.Classes.KeyboardSimulator.KeyboardSend.KeyDown(System.Windows.Forms.Keys.LWin);
+                                AutoScale.Forms.Classes.KeyboardSimulator.KeyboardSend.KeyUp(System.Windows.Forms.Keys.LWin);
                             }
 
                         }

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace AutoScale.Forms.Classes
 {
-    public class Class1
+    public class KeyboardSimulator
     {
         /// <summary>
         /// 模拟按键
