@@ -25,7 +25,7 @@ namespace AutoScale
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SomeCommandAction(object sender, ExecutedRoutedEventArgs e)
+        private void ShortcutCommandAction(object sender, ExecutedRoutedEventArgs e)
         {
             // Commands are told apart by their Text, which must match the RoutedUICommand Text
             // values declared in the window resources.
